@@ -729,9 +729,8 @@ namespace CRAX
                 PaperCollectionName = PaperSizeName;
                 if (prt.PrinterSettings.PaperSizes[p].PaperName == PaperCollectionName)
                 {
-                    // The kind is read from a non-public field through reflection. If the field is
-                    // not found, GetField returns null and this line throws.
-                    size = Convert.ToInt32(prt.PrinterSettings.PaperSizes[p].GetType().GetField("kind", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(prt.PrinterSettings.PaperSizes[p]));
+                    // The kind is read from the paper's raw kind.
+                    size = prt.PrinterSettings.PaperSizes[p].RawKind;
                     break;
                 }
             }
