@@ -12,7 +12,7 @@ using Xunit;
 namespace CRAX.Tests
 {
     /// <summary>
-    /// Runs each test in a new folder holding report.rpt, a three-page report with parameter
+    /// Runs each test in an empty folder holding report.rpt, a three-page report with parameter
     /// Customer in the main report and Period in subreport Totals, and disposes the forms it
     /// opened.
     /// </summary>
@@ -20,7 +20,11 @@ namespace CRAX.Tests
     {
         private readonly string startFolder = Directory.GetCurrentDirectory();
         private readonly List<Form> forms = new List<Form>();
-        protected readonly string Folder = Path.Combine(Path.GetTempPath(), "crax-" + Guid.NewGuid().ToString("N"));
+        /// <summary>
+        /// One folder for every test, emptied before each: Mono's save dialog opens in the
+        /// folder it last saved into.
+        /// </summary>
+        protected readonly string Folder = Path.Combine(Path.GetTempPath(), "crax-tests");
 
         /// <summary>
         /// The texts of the dialogs that the last Show answered.
@@ -29,6 +33,10 @@ namespace CRAX.Tests
 
         protected ViewerTest()
         {
+            if (Directory.Exists(Folder))
+            {
+                Directory.Delete(Folder, true);
+            }
             Directory.CreateDirectory(Folder);
             Directory.SetCurrentDirectory(Folder);
             File.WriteAllText("report.rpt", "Title {?Customer}\n[Page]\nSecond\n[Subreport Totals]\nTotal {?Period}\n[Page]\nThird\n");
@@ -41,7 +49,6 @@ namespace CRAX.Tests
                 form.Dispose();
             }
             Directory.SetCurrentDirectory(startFolder);
-            Directory.Delete(Folder, true);
         }
 
         /// <summary>

@@ -119,5 +119,70 @@ namespace CRAX.Tests
             Assert.True(Page(form).Width <= area.Width && Page(form).Height <= area.Height);
             Assert.True(Page(form).Width == area.Width || Page(form).Height == area.Height);
         }
+    
+        [Fact]
+        public void ExportSavesEachFormatUnderItsOwnTitleFilterAndName()
+        {
+            CRViewerForm form = Show();
+            string[,] formats =
+            {
+                { "btnExportPDF", "Save report as PDF file", "Adobe PDF File(*.pdf)", "report.pdf" },
+                { "btnExportWord", "Save report as Word file", "Word File(*.doc)", "report.doc" },
+                { "btnExportExcel", "Save report as Excel file", "Excel File(*.xls)", "report.xls" },
+                { "btnExportExcelDataOnly", "Save report as Excel file", "Excel File(*.xls)", "report.xls" }
+            };
+
+            for (int i = 0; i < formats.GetLength(0); i++)
+            {
+                string[] shown = Answer(Item(form, formats[i, 0]).PerformClick).ToArray();
+                Assert.StartsWith(formats[i, 1] + "|", shown[0]);
+                Assert.Contains("|" + formats[i, 2] + "|", shown[0]);
+                Assert.Contains("|" + formats[i, 3] + "|", shown[0]);
+                Assert.StartsWith("Exporting is completed.", shown[1]);
+                string saved = shown[1].Split('"')[1];
+                Assert.Equal(formats[i, 3], Path.GetFileName(saved));
+                Assert.StartsWith("Title", File.ReadAllText(saved));
+                File.Delete(saved);
+            }
+
+            Assert.Contains("|report.doc|", Answer(() => Press(form, Keys.W))[0]);
+        }
+
+        [Fact]
+        public void ExportOfNoLoadedReportShowsError()
+        {
+            CRViewerForm form = CRViewerForm.GetInstance();
+            form.ReportFileName = "report.rpt";
+            string[] shown = Answer(Item(form, "btnExportPDF").PerformClick).ToArray();
+            Assert.StartsWith("Error!", shown[1]);
+            form.Dispose();
+        }
+
+        [Fact]
+        public void CloseDeletesTheFlaggedFilesAndHidesTheForm()
+        {
+            File.WriteAllText("data.mdb", "");
+            File.WriteAllText("report.txt", "Customer=Acme\n");
+            CRViewerForm form = Show(f =>
+            {
+                f.MdbFileName = "data.mdb";
+                f.ParamFileName = "report.txt";
+                f.DeleteDataFile = true;
+                f.DeleteReportFile = true;
+            });
+            CrystalDecisions.CrystalReports.Engine.ReportDocument document = Document(form);
+
+            Item(form, "btnClose").PerformClick();
+            Assert.False(File.Exists("data.mdb") || File.Exists("report.rpt"));
+            Assert.True(File.Exists("report.txt"));
+            Assert.Empty(document.DataSourceConnections);
+            Assert.False(form.Visible || form.IsBusy);
+
+            File.WriteAllText("report.rpt", "Only page");
+            form = Show(f => f.DeleteReportFile = true);
+            Press(form, Keys.Escape);
+            Assert.False(File.Exists("report.rpt"));
+            Assert.False(form.Visible || form.IsBusy);
+        }
     }
 }
