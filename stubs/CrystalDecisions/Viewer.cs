@@ -185,7 +185,7 @@ namespace CrystalDecisions.Windows.Forms
             {
                 scale = Math.Min(area.Width / width, area.Height / height);
             }
-            page.Scale = scale;
+            page.ZoomScale = scale;
             page.Size = new Size((int)(width * scale), (int)(height * scale));
             page.Invalidate();
         }
@@ -221,7 +221,7 @@ namespace CrystalDecisions.Windows.Forms
         /// </summary>
         private class PageControl : Control
         {
-            public new float Scale = 1;
+            public float ZoomScale = 1;
 
             public PageControl()
             {
@@ -232,9 +232,9 @@ namespace CrystalDecisions.Windows.Forms
             protected override void OnPaint(PaintEventArgs e)
             {
                 base.OnPaint(e);
-                using (Font font = new Font("Arial", Math.Max(1f, 10f * Scale)))
+                using (Font font = new Font("Arial", Math.Max(1f, 10f * ZoomScale)))
                 {
-                    e.Graphics.DrawString(Text, font, Brushes.Black, 48 * Scale, 48 * Scale);
+                    e.Graphics.DrawString(Text, font, Brushes.Black, 48 * ZoomScale, 48 * ZoomScale);
                 }
                 e.Graphics.DrawRectangle(Pens.Black, 0, 0, Width - 1, Height - 1);
             }
