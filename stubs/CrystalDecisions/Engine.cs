@@ -108,7 +108,7 @@ namespace CrystalDecisions.CrystalReports.Engine
 
         public void SetParameterValue(string name, object value, string subreportName)
         {
-            Subreports.Find(s => s.Name == subreportName).values[name] = value;
+            FindReport(subreportName).values[name] = value;
         }
 
         /// <summary>
@@ -192,15 +192,28 @@ namespace CrystalDecisions.CrystalReports.Engine
         }
 
         /// <summary>
+        /// This report when reportName is "", else its subreport reportName; null when there is
+        /// no such subreport.
+        /// </summary>
+        internal ReportDocument FindReport(string reportName)
+        {
+            return reportName == "" ? this : Subreports.Find(s => s.Name == reportName);
+        }
+
+        /// <summary>
         /// True when a line that belongs to report names parameter field name.
         /// </summary>
         internal bool HasParameter(ReportDocument report, string name)
         {
             foreach (KeyValuePair<ReportDocument, string> line in lines)
             {
+                if (line.Key != report)
+                {
+                    continue;
+                }
                 foreach (Match m in ParameterPattern.Matches(line.Value))
                 {
-                    if (line.Key == report && m.Groups[1].Value == name)
+                    if (m.Groups[1].Value == name)
                     {
                         return true;
                     }
@@ -228,7 +241,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         /// </summary>
         public ParameterField Find(string name, string reportName)
         {
-            ReportDocument report = reportName == "" ? document : document.Subreports.Find(s => s.Name == reportName);
+            ReportDocument report = document.FindReport(reportName);
             return report != null && document.HasParameter(report, name) ? new ParameterField(name, reportName) : null;
         }
     }
@@ -354,9 +367,13 @@ namespace CrystalDecisions.CrystalReports.Engine
                 pageSettings.PaperSize = new System.Drawing.Printing.PaperSize("custom", customSize.Width, customSize.Height);
                 return;
             }
+            if (paperSize == CrystalDecisions.Shared.PaperSize.DefaultPaperSize)
+            {
+                return;
+            }
             foreach (System.Drawing.Printing.PaperSize paper in printerSettings.PaperSizes)
             {
-                if (paperSize != CrystalDecisions.Shared.PaperSize.DefaultPaperSize && paper.RawKind == (int)paperSize)
+                if (paper.RawKind == (int)paperSize)
                 {
                     pageSettings.PaperSize = paper;
                     return;

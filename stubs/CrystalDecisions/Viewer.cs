@@ -159,7 +159,6 @@ namespace CrystalDecisions.Windows.Forms
             currentPage = Math.Max(1, Math.Min(number, pages.Count));
             page.Text = pages[currentPage - 1];
             LayoutPage();
-            page.Invalidate();
             if (Navigate != null)
             {
                 Navigate(this, new NavigateEventArgs(currentPage));
