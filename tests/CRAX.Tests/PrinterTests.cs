@@ -14,14 +14,22 @@ namespace CRAX.Tests
     /// </summary>
     public class PrinterTests : ViewerTest
     {
-        [Fact]
-        public void CallersPrinterPaperAndOrientationReachTheReport()
+        /// <summary>
+        /// Shows the report as a caller does that names printer PDF and its paper US Legal.
+        /// </summary>
+        private CRViewerForm ShowOnUSLegal()
         {
-            CRViewerForm form = Show(f =>
+            return Show(f =>
             {
                 f.PrinterName = "PDF";
                 f.PaperSize = "US Legal";
             });
+        }
+
+        [Fact]
+        public void CallersPrinterPaperAndOrientationReachTheReport()
+        {
+            CRViewerForm form = ShowOnUSLegal();
             PrintOptions options = Document(form).PrintOptions;
             Assert.Empty(Shown);
             Assert.Equal("PDF", options.PrinterName);
@@ -44,11 +52,7 @@ namespace CRAX.Tests
         [Fact]
         public void PrinterSetupAppliesTheChosenPaperAndOrientationOnOKOnly()
         {
-            CRViewerForm form = Show(f =>
-            {
-                f.PrinterName = "PDF";
-                f.PaperSize = "US Legal";
-            });
+            CRViewerForm form = ShowOnUSLegal();
             PrintOptions options = Document(form).PrintOptions;
             ((ToolStripComboBox)Item(form, "cbZoom")).SelectedIndex = 3;
             string opened = null;
@@ -77,11 +81,7 @@ namespace CRAX.Tests
         [Fact]
         public void PrintSendsThePagesOnTheReportsPaperOnOKOnly()
         {
-            CRViewerForm form = Show(f =>
-            {
-                f.PrinterName = "PDF";
-                f.PaperSize = "US Legal";
-            });
+            CRViewerForm form = ShowOnUSLegal();
             DirectoryInfo folder = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"));
             int before = folder.GetFiles().Length;
 

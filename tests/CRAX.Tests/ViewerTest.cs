@@ -69,6 +69,17 @@ namespace CRAX.Tests
         }
 
         /// <summary>
+        /// Shows the report with the fields that set sets, and checks that ShowReport showed only
+        /// message and no window.
+        /// </summary>
+        protected void AssertRefused(Action<CRViewerForm> set, string message)
+        {
+            CRViewerForm form = Show(set);
+            Assert.Equal(new[] { message }, Shown);
+            Assert.False(form.Visible);
+        }
+
+        /// <summary>
         /// Runs action while a timer answers each modal dialog that it opens, with its
         /// AcceptButton, or with its CancelButton when answer returns false. Returns each
         /// dialog's texts.

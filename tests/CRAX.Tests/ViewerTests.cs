@@ -30,13 +30,8 @@ namespace CRAX.Tests
         [Fact]
         public void ShowReportReportsAMissingReportFileAndShowsNoWindow()
         {
-            CRViewerForm form = Show(f => f.ReportFileName = "");
-            Assert.Equal(new[] { "No Report file name!" }, Shown);
-            Assert.False(form.Visible);
-
-            form = Show(f => f.ReportFileName = "missing.rpt");
-            Assert.Equal(new[] { "Report file \"missing.rpt\" not found or can not be open!" }, Shown);
-            Assert.False(form.Visible);
+            AssertRefused(f => f.ReportFileName = "", "No Report file name!");
+            AssertRefused(f => f.ReportFileName = "missing.rpt", "Report file \"missing.rpt\" not found or can not be open!");
         }
 
         [Fact]
@@ -47,9 +42,7 @@ namespace CRAX.Tests
             Assert.Equal(2, Document(form).DataSourceConnections.Count);
             Assert.All(Document(form).DataSourceConnections, c => Assert.Equal("data.mdb", c.DatabaseName));
 
-            form = Show(f => f.MdbFileName = "missing.mdb");
-            Assert.Equal(new[] { "Data file \"missing.mdb\" not found or can not be open!" }, Shown);
-            Assert.False(form.Visible);
+            AssertRefused(f => f.MdbFileName = "missing.mdb", "Data file \"missing.mdb\" not found or can not be open!");
         }
 
         [Fact]
@@ -68,9 +61,7 @@ namespace CRAX.Tests
             Assert.StartsWith("Title Zenith", Page(form).Text);
 
             File.WriteAllText("twice.txt", "Customer=Acme\nCustomer=Zenith\n");
-            form = Show(f => f.ParamFileName = "twice.txt");
-            Assert.Equal(new[] { "Parameter file \"twice.txt\" not found or can not be open!" }, Shown);
-            Assert.False(form.Visible);
+            AssertRefused(f => f.ParamFileName = "twice.txt", "Parameter file \"twice.txt\" not found or can not be open!");
         }
 
         [Fact]
