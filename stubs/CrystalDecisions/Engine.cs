@@ -242,7 +242,7 @@ namespace CrystalDecisions.CrystalReports.Engine
         public ParameterField Find(string name, string reportName)
         {
             ReportDocument report = document.FindReport(reportName);
-            return report != null && document.HasParameter(report, name) ? new ParameterField(name, reportName) : null;
+            return report != null && document.HasParameter(report, name) ? new ParameterField() : null;
         }
     }
 
@@ -251,15 +251,9 @@ namespace CrystalDecisions.CrystalReports.Engine
     /// </summary>
     public class ParameterField
     {
-        internal ParameterField(string name, string reportName)
+        internal ParameterField()
         {
-            Name = name;
-            ReportName = reportName;
         }
-
-        public string Name { get; private set; }
-
-        public string ReportName { get; private set; }
     }
 
     /// <summary>
