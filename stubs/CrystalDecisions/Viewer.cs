@@ -171,7 +171,7 @@ namespace CrystalDecisions.Windows.Forms
         private void LayoutPage()
         {
             ReportDocument document = ReportSource as ReportDocument;
-            Size paper = document == null ? new Size(850, 1100) : document.PrintOptions.PageSize;
+            Size paper = (document == null ? new PrintOptions() : document.PrintOptions).PageSize;
             float width = paper.Width * 0.96f;
             float height = paper.Height * 0.96f;
             Size area = tabPage.ClientSize;
