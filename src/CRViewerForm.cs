@@ -562,7 +562,7 @@ namespace CRAX
 
             // Tries deleting up to 3 times. After a pass, if any file marked for deletion still
             // exists, it waits 500 ms and tries again, so the close can take about 1.5 s at most.
-            // Exceptions are ignored and only end that pass, so the loop goes on.
+            // An exception ends that pass in the same way: it waits 500 ms and the loop goes on.
             for (int ii = 0; ii < 3; ii++)
             {
                 try
@@ -602,6 +602,7 @@ namespace CRAX
                 }
                 catch
                 {
+                    Thread.Sleep(500);
                 }
             }
 
