@@ -415,10 +415,9 @@ namespace CRAX
         }
 
         /// <summary>
-        /// Despite its name, this handler is wired to SelectedIndexChanged. It runs on every
-        /// selection, including the ones made in code.
+        /// Runs on every selection, including the ones made in code.
         /// </summary>
-        private void cbZoom_DropDownClosed(object sender, EventArgs e)
+        private void cbZoom_SelectedIndexChanged(object sender, EventArgs e)
         {
             CrViewer.Zoom(ZoomLevels[cbZoom.SelectedIndex]);
         }
@@ -854,7 +853,7 @@ namespace CRAX
             cbZoom.MaxDropDownItems = 10;
             cbZoom.Name = "cbZoom";
             cbZoom.Size = new Size(100, 31);
-            cbZoom.SelectedIndexChanged += new EventHandler(cbZoom_DropDownClosed);
+            cbZoom.SelectedIndexChanged += new EventHandler(cbZoom_SelectedIndexChanged);
             toolStripSeparator2.Name = "toolStripSeparator2";
             toolStripSeparator2.Size = new Size(6, 31);
             btnPrinteSetup.DisplayStyle = ToolStripItemDisplayStyle.Image;
