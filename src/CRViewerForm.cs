@@ -720,14 +720,12 @@ namespace CRAX
         {
             PrintDocument prt = new PrintDocument();
             int size = 0;
-            string PaperCollectionName = "";
             
             prt.PrinterSettings.PrinterName = PrinterName;
 
             for (int p = 0; p < prt.PrinterSettings.PaperSizes.Count; p++)
             {
-                PaperCollectionName = PaperSizeName;
-                if (prt.PrinterSettings.PaperSizes[p].PaperName == PaperCollectionName)
+                if (prt.PrinterSettings.PaperSizes[p].PaperName == PaperSizeName)
                 {
                     // The kind is read from the paper's raw kind.
                     size = prt.PrinterSettings.PaperSizes[p].RawKind;
